@@ -121,8 +121,7 @@ public abstract class GameScreen : Messenger
     else if(fadeInTime > 0)
     {
       float used = currentFadeTime - fadeInTime;
-      // This divides by fadeOutTime, which FadeIn sets to -1.
-      float timeScale = (float)used / (float)fadeOutTime;
+      float timeScale = (float)used / (float)-fadeInTime;
       fadeAlpha = timeScale;
       currentFadeTime += elapsed;
       if(currentFadeTime > fadeInTime)

@@ -1,0 +1,8 @@
+public enum ParticleSystemType
+{
+  ShipBackBooster,
+  ShipFrontBooster,
+  ShipSideBoosterLeft,
+  ShipSideBoosterRight,
+  HabitablePlanet
+}
