@@ -47,6 +47,7 @@ public abstract class GameScreen : Messenger
     fadeOutOption = opt;
     fadeAlpha = 0f;
     hadBlackRender = false;
+    calledCallback = false;
   }
   public virtual void ForceMove(Vector2 pos)
   {}
@@ -75,7 +76,6 @@ public abstract class GameScreen : Messenger
     if(com >= 1f)
     {
       hadBlackRender = true;
-      calledCallback = false;
       com = 1f;
     }
     else

@@ -77,11 +77,13 @@ namespace Priralin
     }
 
     /// <summary>
-    /// The host's touch on a button: it reads as clicked in the next frame. False if no such button is shown.
+    /// The host's touch on a button, named alone or as container/button: it reads as clicked in the
+    /// next frame. False if no such button is shown.
     /// </summary>
     public bool Click(string name)
     {
-      UIControl_Button button = FindControl<UIControl_Button>(name);
+      string[] path = name.Split('/');
+      UIControl_Button button = path.Length == 1 ? FindControl<UIControl_Button>(name) : FindControl<UIControl>(path[0])?.FindControl<UIControl_Button>(path[1]);
       if (button == null)
         return false;
       button.clickFrame = Time.frameCount + 1;
