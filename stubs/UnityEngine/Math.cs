@@ -82,10 +82,12 @@ namespace UnityEngine
       to.Normalize();
       Vector3 axis = Vector3.Cross(from, to);
       float w = 1 + Vector3.Dot(from, to);
-      // Opposite directions: half a turn about any axis at right angles to from.
+      // Opposite directions: half a turn about the axis at right angles to from nearest to up.
       if (w < 1e-6f)
       {
-        axis = Vector3.Cross(from, Math.Abs(from.y) < 0.9f ? new Vector3(0, 1, 0) : new Vector3(1, 0, 0));
+        axis = new Vector3(0, 1, 0) - from * from.y;
+        if (axis.sqrMagnitude < 1e-6f)
+          axis = new Vector3(1, 0, 0);
         w = 0;
       }
       return new Quaternion { q = System.Numerics.Quaternion.Normalize(new System.Numerics.Quaternion(axis.x, axis.y, axis.z, w)) };
@@ -108,8 +110,7 @@ namespace UnityEngine
 
     static float Degrees(float radians)
     {
-      float d = (float)Math.Round(radians / DEG, 4) % 360;
-      return d < 0 ? d + 360 : d;
+      return ((float)Math.Round(radians / DEG, 4) % 360 + 360) % 360;
     }
 
     public static Vector3 operator *(Quaternion rotation, Vector3 v)
