@@ -3,6 +3,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Reflection;
 using System.Text;
 using UnityEngine;
@@ -79,19 +80,13 @@ public class Host
         return "";
       case "car":
         FieldInfo field = typeof(CarValues).GetField(words[1]);
-        field.SetValue(GameControlManager.carValues, field.FieldType == typeof(Vector3) ? ParseVector3(words[2]) : Convert.ChangeType(words[2], field.FieldType, CultureInfo.InvariantCulture));
+        field.SetValue(GameControlManager.carValues, field.FieldType == typeof(Vector3) ? game.ReadVector3(new StreamReader(new MemoryStream(Encoding.UTF8.GetBytes(words[2])))) : Convert.ChangeType(words[2], field.FieldType, CultureInfo.InvariantCulture));
         return "";
       case "show":
         return Show();
       default:
         return "unknown command " + words[0] + "; use wait, click, key, axis, car or show\n";
     }
-  }
-
-  static Vector3 ParseVector3(string text)
-  {
-    string[] parts = text.Split(',');
-    return new Vector3(float.Parse(parts[0], CultureInfo.InvariantCulture), float.Parse(parts[1], CultureInfo.InvariantCulture), float.Parse(parts[2], CultureInfo.InvariantCulture));
   }
 
   /// <summary>
