@@ -197,7 +197,7 @@ public class Destinations {
 
   /// <summary>
   /// Picks the next checkpoint. The heading comes from the car rotation, or from the movement since
-  /// the last call once previousPointIdx is above 0.
+  /// the last call once there is a previous checkpoint (previousPointIdx >= 0).
   /// </summary>
   public void ChooseNextCheckPoint(Vector3 position)
   {
@@ -206,7 +206,7 @@ public class Destinations {
     Vector3 dir = new Vector3(0,0,1);
     Quaternion quat = Quaternion.Euler(GameControlManager.carValues.eulerRotation);
     dir = quat * dir;
-    if(previousPointIdx > 0)
+    if(previousPointIdx >= 0)
     {
       dir = position - lastCheckPos;
     }

@@ -685,7 +685,7 @@ public class MainScreen : GameScreen
 		if (buttonFlip != null && buttonFlip.ClickedOnce()) {
 			//reset to previous pos with new orientation
 			//check we have a good pos
-			if (game.dest.previousPointIdx>0) {
+			if (game.dest.previousPointIdx>=0) {
 				
 				// Faces the car from the last checkpoint towards the current one, turning the +Z
 				// forward axis onto that direction.

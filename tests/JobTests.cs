@@ -111,16 +111,16 @@ public class JobTests
   {
     using Play p = new Play();
     PlayerPrefs.SetInt("Challenge_Unlocked", 1);
-    p.Start().Mode("buttonRace");
+    File.WriteAllText(p.dir + "/Destinations.txt", "3\nIndex : 0\n0,20,0\n0,0,0\n1\nIndex : 1\n100,20,100\n0,0,0\n0\nIndex : 2\n0,20,60\n0,0,0\n0\n");
+    p.Start("LOCAL_DESTINATIONS").Mode("buttonRace");
     Destinations d = game.dest;
-    Vector3 reached = d.destPositions[d.checkPointIdx];
-    p.Run("car position " + Play.At(reached), "wait 0.1");
-    Vector3 to = d.destPositions[d.checkPointIdx] - reached;
-    p.Run("car position 0,0,0", "click buttonFlip", "wait 0.1");
-    Assert.Equal(reached, GameControlManager.carValues.position);
-    double heading = (Math.Atan2(to.x, to.z) * 180 / Math.PI + 360) % 360;
-    Assert.Equal(heading, GameControlManager.carValues.eulerRotation.y, 2);
+    Assert.Equal(2, d.checkPointIdx);
+    p.Run("car position 50,20,50", "car eulerRotation 0,0,180", "click buttonFlip", "wait 0.1");
+    Assert.Equal(new Vector3(0, 20, 0), GameControlManager.carValues.position);
+    Assert.Equal(Vector3.zero, GameControlManager.carValues.eulerRotation);
     Assert.True(GameControlManager.Reset);
+    p.Run("car eulerRotation 0,180,0", "car position 0,20,60", "wait 0.1");
+    Assert.Equal(1, d.checkPointIdx);
   }
 
   [Fact]
