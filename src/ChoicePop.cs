@@ -74,11 +74,13 @@ public class ChoicePop : SlideOn
         if(button1 != null && button1.ClickedOnce())
         {
           choicePopChoice = 1;
+          displaying = false;
           StartSlideOut();
         }
         else if(button2 != null && button2.ClickedOnce())
         {
           choicePopChoice = 2;
+          displaying = false;
           StartSlideOut();
         }
       }

@@ -167,7 +167,7 @@ public class Collectables {
       file = fileInfo.CreateText();
     }
     int size = collectPositions.Length;
-    file.WriteLine(size - 1);
+    file.WriteLine(idx >= 0 ? size - 1 : size);
     for(int i = 0; i < size; ++i)
     {
       if(i == idx)

@@ -180,7 +180,7 @@ public class Destinations {
       file = fileInfo.CreateText();
     }
     int size = destPositions.Length;
-    file.WriteLine(size - 1);
+    file.WriteLine(idx >= 0 ? size - 1 : size);
     for(int i = 0; i < size; ++i)
     {
       if(i == idx)
@@ -370,9 +370,9 @@ public class Destinations {
           realChoice++;
       }
     }
-    // Draws random slots until it hits one that is not -1; this needs at least one candidate, or
-    // the loop never ends.
-    while(choice < 0)
+    // Draws random slots until it hits one that is not -1; with no candidate at all, choice stays
+    // -1 and SelectIdx keeps the current checkpoint.
+    while(choice < 0 && realChoice > 0)
     {
       choice = choices[UnityEngine.Random.Range(0, numScores)];
     }

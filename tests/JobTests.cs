@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using UnityEngine;
 using Xunit;
 
@@ -61,6 +62,8 @@ public class JobTests
     screen = p.Run("show");
     Assert.Contains("overLine1: Best Score: 200", screen);
     Assert.Contains("overLine2: Best Checkpoints: 1", screen);
+    File.WriteAllText(p.dir + "/Destinations.txt", "1\nIndex : 0\n0,20,0\n0,0,0\n3\n");
+    Assert.True(Task.Run(() => p.Start("LOCAL_DESTINATIONS").Mode("buttonRace")).Wait(10000));
   }
 
   [Fact]
@@ -226,6 +229,7 @@ public class JobTests
   {
     using Play p = new Play();
     p.Start("LOCAL_DESTINATIONS", "DEBUG_DESTINATIONS");
+    Assert.DoesNotContain("cannot do", p.Run("key D", "wait 2.1"));
     p.Run("car position 10.5,1.25,-3", "axis Jump 1", "wait 0.1", "axis Jump 0", "wait 2",
           "car position 20,0,0", "axis Fire2 1", "wait 0.1", "axis Fire2 0", "wait 2",
           "car position 30,0,0", "axis Fire3 1", "wait 0.1", "axis Fire3 0", "wait 2");
@@ -243,7 +247,8 @@ public class JobTests
   public void BarrelEditorAddsAtTheCarAndDeletesTheNearest()
   {
     using Play p = new Play();
-    p.Start("LOCAL_COLLECABLES").Run("car position 5,0,5", "key B", "wait 2.1", "car position 50,0,0", "key B", "wait 2.1", "car position 45,0,0", "key D", "wait 0.1");
+    Assert.DoesNotContain("cannot do", p.Start("LOCAL_COLLECABLES").Run("key D", "wait 2.1"));
+    p.Run("car position 5,0,5", "key B", "wait 2.1", "car position 50,0,0", "key B", "wait 2.1", "car position 45,0,0", "key D", "wait 0.1");
     Assert.True(File.Exists(Path.Combine(p.dir, "Collectables.txt")));
     p.Start("LOCAL_COLLECABLES");
     Assert.Equal(new[] { new Vector3(5, 0, 5) }, game.collect.collectPositions);
