@@ -345,7 +345,7 @@ public class Destinations {
     int choice = -1;
     int realChoice = 0;
     bool notViditedChecker = false;
-    for(int i = 0; i < 5; ++i)
+    for(int i = 0; i < numScores; ++i)
     {
       if(choices[i] >= 0)
       {
@@ -360,7 +360,7 @@ public class Destinations {
     {
       //  Choose only the BEST result
       realChoice = 0;
-      for(int i = 0; i < 5; ++i)
+      for(int i = 0; i < numScores; ++i)
       {
         if(choices[i] >= 0 && (destFlags[choices[i]] & FLAG_VISITED) > 0)
         {
@@ -450,7 +450,7 @@ public class Destinations {
       if(shift2)
       {
         StopRenderAll();
-        SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,1);
+        SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,FLAG_START);
         LoadDestinations();
         StartRenderAll();
         pressTimer = 2f;
@@ -458,7 +458,7 @@ public class Destinations {
       else if(shift3)
       {
         StopRenderAll();
-        SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,2);
+        SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,FLAG_CHOICE);
         LoadDestinations();
         StartRenderAll();
         pressTimer = 2f;

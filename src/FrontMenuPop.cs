@@ -32,9 +32,9 @@ public class FrontMenuPop : SlideOn
     // The race and freeride buttons show their unlock requirement, and clicks on them are ignored
     // while they are locked.
     if(!game.mainScreen.IsChallengeUnlocked())
-      buttonRace.SetTextInChildLabels("Locked (" + 8000 + " points)");
+      buttonRace.SetTextInChildLabels("Locked (" + MainScreen.UNLOCK_CHALLENGE_POINTS + " points)");
     if(!game.mainScreen.IsFreerideUnlocked())
-      buttonFree.SetTextInChildLabels("Locked (" + 40 + " checkpoints)");
+      buttonFree.SetTextInChildLabels("Locked (" + MainScreen.UNLOCK_FREERIDE_CHECKPOINTS + " checkpoints)");
   }
 
   public override void FinishedSlideIn()
@@ -60,19 +60,19 @@ public class FrontMenuPop : SlideOn
       return;
     if(buttonAttack != null && buttonAttack.ClickedOnce())
     {
-      game.mainScreen.gameType = 1;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_SCOREATTACK;
       choice = CHOICE_GAME;
       StartSlideOut();
     }
     else if(buttonRace != null && buttonRace.ClickedOnce() && game.mainScreen.IsChallengeUnlocked())
     {
-      game.mainScreen.gameType = 2;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_RACE;
       choice = CHOICE_GAME;
       StartSlideOut();
     }
     else if(buttonFree != null && buttonFree.ClickedOnce() && game.mainScreen.IsFreerideUnlocked())
     {
-      game.mainScreen.gameType = 3;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_FREERIDE;
       choice = CHOICE_GAME;
       StartSlideOut();
     }

@@ -79,7 +79,7 @@ public class GameOverPop : SlideOn
     else if(buttonExit != null && buttonExit.ClickedOnce())
 		{
       // gameType is set before the slide-out, so it is already -1 when UnPause runs.
-      game.mainScreen.gameType = -1;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
       //UI SlideOut
       choice = CHOICE_EXIT;
 			StartSlideOut();
@@ -87,7 +87,7 @@ public class GameOverPop : SlideOn
     //  back
     if (Input.GetKeyDown(KeyCode.Escape))
 		{
-      game.mainScreen.gameType = -1;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
       //UI SlideOut
       choice = CHOICE_EXIT;
 			StartSlideOut();

@@ -187,7 +187,7 @@ public class MainScreen : GameScreen
 		// Bit 1 of a destination flag marks it as a possible start point.
 		for (int i=0;i<numDestPoints;i++) {
 			int flagVal = game.dest.destFlags[i];
-			if ((flagVal&1) >0) numStartChoice++;								
+			if ((flagVal&Destinations.FLAG_START) >0) numStartChoice++;								
 		}
 		
 		// With no flagged point the car keeps the fixed default position set above.
@@ -200,7 +200,7 @@ public class MainScreen : GameScreen
 		int startIdx = 0;
 		for (int i=0;i<numDestPoints;i++) {
 			int flagVal = game.dest.destFlags[i];
-			if ((flagVal&1) >0) {
+			if ((flagVal&Destinations.FLAG_START) >0) {
 				if (choice==0) {
 					startIdx = i;
 					break;

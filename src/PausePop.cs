@@ -51,7 +51,7 @@ public class PausePop : SlideOn
     }
     else if(buttonExit != null && buttonExit.ClickedOnce())
     {
-      game.mainScreen.gameType = -1;
+      game.mainScreen.gameType = MainScreen.GAMETYPE_MAINMENU;
       StartSlideOut();
     }
     //  back
