@@ -96,7 +96,7 @@ public class Collectables {
       collectablesFound = 0;
       for(int i = 0; i < size; ++i)
       {
-        text = file.ReadLine();//Skip
+        file.ReadLine();//Skip
         collectPositions[i] = game.ReadVector3(file);
         collectEuler[i] = game.ReadVector3(file);
         text = file.ReadLine();

@@ -126,7 +126,7 @@ public class Destinations {
       entities = new EntityObject[size];
       for(int i = 0; i < size; ++i)
       {
-        text = file.ReadLine();//Skip
+        file.ReadLine();//Skip
         destPositions[i] = game.ReadVector3(file);
         destEuler[i] = game.ReadVector3(file);
         text = file.ReadLine();

@@ -13,7 +13,7 @@ public class FadeImage : UISpriteHelper
   public float fadePerSec = 2f;
   public float currentAlpha = 1f;
   public float targetAlpha = 1f;
-  public String path = System.String.Empty;
+  public String path = String.Empty;
   
   public FadeImage()
   {

@@ -101,7 +101,7 @@ public abstract class GameScreen : Messenger
     if(fadeOutTime > 0)
     {
       float used = fadeOutTime - currentFadeTime;
-      float timeScale = (float)used / (float)fadeOutTime;
+      float timeScale = used / fadeOutTime;
       fadeAlpha = 1 - timeScale;
       fadeAlpha *= 1f + overFade;
       currentFadeTime += elapsed;
@@ -121,7 +121,7 @@ public abstract class GameScreen : Messenger
     else if(fadeInTime > 0)
     {
       float used = currentFadeTime - fadeInTime;
-      float timeScale = (float)used / (float)-fadeInTime;
+      float timeScale = used / -fadeInTime;
       fadeAlpha = timeScale;
       currentFadeTime += elapsed;
       if(currentFadeTime > fadeInTime)

@@ -599,8 +599,7 @@ public class MainScreen : GameScreen
 		}
 		else if (textRequestHead!=null) {
 			TextRequest tr = PopTextRequest();
-			SlideText st = new SlideText(this,tr.text);
-			slideInfo = st;
+			slideInfo = new SlideText(this,tr.text);
 		}
 	}
 	
@@ -748,7 +747,7 @@ public class MainScreen : GameScreen
 				// 35*35 = 1225 with multiplier 50/35, so 1750 before trick bonuses.
 				if (scoretime>airM) {
 					//over 3.5 already getting big, so modify multiplier and new score.
-					baseM = (float)displayAirTime/(float)airM;
+					baseM = (float)displayAirTime/airM;
 					scoretime = airM;
 				}
 			
@@ -816,10 +815,10 @@ public class MainScreen : GameScreen
 						// Jumps boosted by an explosion score only 40%.
 						baseM*=0.4f;
 						int choice = UnityEngine.Random.Range (0,4);
-						if (choice ==0) sN = string.Concat ("Boom ");
-						 else if (choice ==1) sN = string.Concat ("Bang ");
-						 else if (choice ==2) sN = string.Concat ("Rocket ");
-						 else if (considerBiggerAir) sN = string.Concat ("Expolosion ");
+						if (choice ==0) sN = "Boom ";
+						 else if (choice ==1) sN = "Bang ";
+						 else if (choice ==2) sN = "Rocket ";
+						 else if (considerBiggerAir) sN = "Expolosion ";
 						 else sN = "Bomb ";
 					} 
 				}
