@@ -241,11 +241,11 @@ public class Collectables {
     for(int i = 0; i < collectPositions.Length; ++i)
     {
       
-      Vector3 deli = collectPositions[i] - pos;
-      float dist2i = deli.sqrMagnitude;
+      Vector3 delta = collectPositions[i] - pos;
+      float distSquared = delta.sqrMagnitude;
       // The collision radius is 7 units; squared distance is compared with 49 to avoid a square
       // root. Only the first barrel in range is handled each frame.
-      if(dist2i < 7 * 7)
+      if(distSquared < 7 * 7)
       {
         CollidedWith(i);
         break;

@@ -254,7 +254,7 @@ public class Destinations {
   /// Returns the indices of the numScores lowest scores, best first, and -1 for unfilled slots. A
   /// lower score is better.
   /// </summary>
-  public int[] GetBestIdxs(int numScores, Vector3 position, Vector3 forwardsDirection, float cuffoff = 10000000000f)
+  public int[] GetBestIdxs(int numScores, Vector3 position, Vector3 forwardsDirection, float cutoff = 10000000000f)
   {
     //Scores
     float[] scores = new float[numScores];
@@ -270,13 +270,13 @@ public class Destinations {
     {
       if(i == checkPointIdx)
         continue;
-      Vector3 deli = destPositions[i] - position;
-      float disti = deli.magnitude;
-      deli.Normalize();
+      Vector3 delta = destPositions[i] - position;
+      float dist = delta.magnitude;
+      delta.Normalize();
       // dot is -1 when the point lies straight ahead, so it adds nothing; a point straight behind
       // adds 240. Points behind also have their score doubled.
-      float dot = Vector3.Dot(-deli, forwardsDirection);
-      float score = (CHECKPOINT_DIST_MOD * disti) + 
+      float dot = Vector3.Dot(-delta, forwardsDirection);
+      float score = (CHECKPOINT_DIST_MOD * dist) + 
                     (CHECKPOINT_DIR_MOD * (dot + 1));
       //reverse?
       if(dot > 0)
@@ -302,7 +302,7 @@ public class Destinations {
     for(int j = 1; j < numScores; ++j)
     {
       // With a cutoff of 1.3, if the best score is 100, any later entry above 130 is dropped.
-      if(scores[j] > scores[0] * cuffoff)
+      if(scores[j] > scores[0] * cutoff)
       {
         idxs[j] = -1;
       }
@@ -344,19 +344,19 @@ public class Destinations {
     //  Pick a random one.
     int choice = -1;
     int realChoice = 0;
-    bool notViditedChecker = false;
+    bool anyUnvisited = false;
     for(int i = 0; i < numScores; ++i)
     {
       if(choices[i] >= 0)
       {
         realChoice++;
         if((destFlags[choices[i]] & FLAG_VISITED) == 0)
-          notViditedChecker = true;
+          anyUnvisited = true;
       }
     }
     // When any of the candidates is unvisited, the visited ones are removed so that an unvisited
     // point is chosen.
-    if(notViditedChecker)
+    if(anyUnvisited)
     {
       //  Choose only the BEST result
       realChoice = 0;
@@ -441,13 +441,13 @@ public class Destinations {
     }
     if(game.LOCAL_DESTINATIONS)
     {
-      bool shift = Input.GetAxis("Fire3") > 0.5f;
-      bool shift2 = Input.GetAxis("Jump") > 0.5f;
-      bool shift3 = Input.GetAxis("Fire2") > 0.5f;
+      bool addPlain = Input.GetAxis("Fire3") > 0.5f;
+      bool addStart = Input.GetAxis("Jump") > 0.5f;
+      bool addChoice = Input.GetAxis("Fire2") > 0.5f;
       bool d = Input.GetKeyDown(KeyCode.D);
       // Jump adds a start point (flag 1), Fire2 a choice point (flag 2), Fire3 a plain one (0);
       // only one is handled per press.
-      if(shift2)
+      if(addStart)
       {
         StopRenderAll();
         SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,FLAG_START);
@@ -455,7 +455,7 @@ public class Destinations {
         StartRenderAll();
         pressTimer = 2f;
       }
-      else if(shift3)
+      else if(addChoice)
       {
         StopRenderAll();
         SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,FLAG_CHOICE);
@@ -463,7 +463,7 @@ public class Destinations {
         StartRenderAll();
         pressTimer = 2f;
       }
-      else if(shift)
+      else if(addPlain)
       {
         StopRenderAll();
         SaveAddDestinations(GameControlManager.carValues.position,GameControlManager.carValues.eulerRotation,0);

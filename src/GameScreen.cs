@@ -69,21 +69,21 @@ public abstract class GameScreen : Messenger
     if(fadeAlpha <= 0f)
       return;
 
-    float com = fadeAlpha;
+    float alpha = fadeAlpha;
 
     // Reaching full black marks that a black frame has been drawn, which lets Update fire
     // OnFadedOut once.
-    if(com >= 1f)
+    if(alpha >= 1f)
     {
       hadBlackRender = true;
-      com = 1f;
+      alpha = 1f;
     }
     else
     {
       hadBlackRender = false;
     }
     
-    GUI.color = new Color(1f, 1f, 1f, com);
+    GUI.color = new Color(1f, 1f, 1f, alpha);
     GUI.DrawTexture(new Rect(0, 0, Screen.width, Screen.height), fadeImage);
     GUI.color = new Color(1f, 1f, 1f, 1f);
   }

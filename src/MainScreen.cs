@@ -752,55 +752,55 @@ public class MainScreen : GameScreen
 				}
 			
 				baseScore = scoretime*scoretime;	
-				string sA = string.Empty;
+				string adjective = string.Empty;
 				bool considerBiggerAir=false;
 				//adjectives
 				if (displayAirTime>50) {
-					sA = "Awesome ";
+					adjective = "Awesome ";
 				} 
 				else if (displayAirTime>40) {
-					sA = "Massive ";
+					adjective = "Massive ";
 				} else if (displayAirTime>30) {
-					sA = "Giant ";
+					adjective = "Giant ";
 				} else if (displayAirTime>20) {
-					sA = "Super ";
+					adjective = "Super ";
 				} else if (displayAirTime>10){
-					sA = "Big ";
+					adjective = "Big ";
 					considerBiggerAir = true;
 				} 
 				
-				string sX = "Air ";
-				string sN = string.Empty;
+				string trick = "Air ";
+				string noun = string.Empty;
 				
 				// More than 0.3 s both forwards and backwards means the car spun round in the air.
 				if ((timeBackwards>0.3f)&&(timeForwards>0.3f)) {
 				
 					if (timeInverted>0.3f) {
-					 	sX = "Crazy ";
+					 	trick = "Crazy ";
 						considerBiggerAir = true;
 						baseM*=3;
 					}
 					else {
-						sX = "Spinning ";
+						trick = "Spinning ";
 						baseM*=2.5f;
 					}
 					
-					sN = "Air ";
+					noun = "Air ";
 					
 				} else if (timeInverted>0.3f) {
-					 sX = "Twisting ";
-					 sN = "Air ";
+					 trick = "Twisting ";
+					 noun = "Air ";
 					baseM*=2.0f;
 				}
 				else if (timeBackwards>timeForwards) {
-					sX = "Backwards ";
-					sN = "Air ";
+					trick = "Backwards ";
+					noun = "Air ";
 					baseM*=2.0f;
 				}
 				
 				// Landing with no wheels down scores 70%.
 				if (GameControlManager.carValues.wheelsOnGround<1) {
-					sN = "Smash ";
+					noun = "Smash ";
 					baseM*=0.7f;
 				}
 				
@@ -808,23 +808,23 @@ public class MainScreen : GameScreen
 				// the explosion penalty.
 				if (chain > 0) {
 					//overwrite so we can do big chain jumps
-					sN = "Chain ";
+					noun = "Chain ";
 				} else {
 					
 					if (explosionTimer>0) {	
 						// Jumps boosted by an explosion score only 40%.
 						baseM*=0.4f;
 						int choice = UnityEngine.Random.Range (0,4);
-						if (choice ==0) sN = "Boom ";
-						 else if (choice ==1) sN = "Bang ";
-						 else if (choice ==2) sN = "Rocket ";
-						 else if (considerBiggerAir) sN = "Expolosion ";
-						 else sN = "Bomb ";
+						if (choice ==0) noun = "Boom ";
+						 else if (choice ==1) noun = "Bang ";
+						 else if (choice ==2) noun = "Rocket ";
+						 else if (considerBiggerAir) noun = "Expolosion ";
+						 else noun = "Bomb ";
 					} 
 				}
 				baseScore = (int)(baseM*baseScore);
 				
-				string stText = string.Concat (sA,sX,sN);
+				string stText = string.Concat (adjective,trick,noun);
 				AddTextRequest (stText + "+" + baseScore);
 				
 				

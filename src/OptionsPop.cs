@@ -62,18 +62,18 @@ public class OptionsPop : SlideOn
 	public void FillOptionText(int idx)
 	{
 		//find statname text
-		UIControl_Label uic = optionEntries[idx].FindControl<UIControl_Label>("option_value", true);
+		UIControl_Label valueLabel = optionEntries[idx].FindControl<UIControl_Label>("option_value", true);
 		
 		// Labels missing from a container are skipped.
-		if (uic==null) return;
+		if (valueLabel==null) return;
 		
 		switch (idx)
 		{
 		case OPTION_MUSICVOL:
-			uic.text = ""+game.MusicVolume;
+			valueLabel.text = ""+game.MusicVolume;
 			break;
 		case OPTION_ENGINEVOL:
-			uic.text = ""+game.EngineVolume;
+			valueLabel.text = ""+game.EngineVolume;
 			break;
 			
 		}
